@@ -9,6 +9,7 @@ using Lenovo.VantageService.Utilities.Contract;
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Stubs;
 using ThinkSpectrumAddin.ContractHandlers.Agents;
@@ -53,6 +54,27 @@ namespace ThinkSpectrumAddin.Tests
             Assert.False(Send("Set-DisplaySetting", "Brightness"));
             Assert.False(new DisplaySettingsAgent().IsAnySettingsApplied());
             Assert.False(AddinEnvironment.IsKeepAliveRequested);
+
+            // A panel that needs PSR keeps the add-in alive with no setting left; the agent caches
+            // that answer when it is built, so it is built again around this case.
+            try
+            {
+                Environment.SetEnvironmentVariable("DISPLAY_PANEL_PSR", "1");
+                ResetMonitorAgent();
+                Assert.True(Send("Set-DisplaySetting", "Brightness=70"));
+                Assert.True(Send("Set-DisplaySetting", "Brightness="));
+                Assert.True(AddinEnvironment.IsKeepAliveRequested);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DISPLAY_PANEL_PSR", null);
+                ResetMonitorAgent();
+            }
+        }
+
+        private static void ResetMonitorAgent()
+        {
+            typeof(MonitorMgmtAgent).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         [Fact]

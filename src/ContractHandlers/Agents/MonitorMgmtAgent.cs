@@ -3,9 +3,9 @@
  * The shared instance builds a DisplaySettingsAgent once and caches its feature check.
  * IsKeepRunning is true when that cached check passed or any setting is applied. On capability
  * queries and logons, a true answer requests keep-alive and starts the monitor on a background
- * task if it is not already running. Set commands, and logons that get a false answer, cancel
- * keep-alive instead. Every keep-alive change goes through LifeCycleMgmtAgent, and its flag is
- * compared first.
+ * task if it is not already running. Set commands request keep-alive on a true answer too; set
+ * commands and logons that get a false answer cancel it instead. Every keep-alive change goes
+ * through LifeCycleMgmtAgent, and its flag is compared first.
  */
 using System;
 using System.Threading.Tasks;
@@ -80,9 +80,9 @@ namespace ThinkSpectrumAddin.ContractHandlers.Agents
             bool bRet = true;
             try
             {
-                // Only applied settings decide here; the cached feature requirement is not
-                // consulted, so removing the last setting cancels keep-alive on any machine.
-                if (m_SettingsAgent.IsAnySettingsApplied())
+                // The same check as the other commands, so removing the last setting keeps the
+                // add-in alive on a machine that requires the feature.
+                if (IsKeepRunning())
                 {
                     RequestToKeepAlive();
                 }
@@ -211,10 +211,12 @@ namespace ThinkSpectrumAddin.ContractHandlers.Agents
                         {
                             try
                             {
-                                // The field is assigned before Initialize runs; if either step
-                                // throws, it is reset to null and the next access tries again.
-                                instance = new MonitorMgmtAgent();
-                                instance.Initialize();
+                                // The field is assigned only after Initialize, so no thread sees
+                                // a half-built agent; if either step throws, the next access
+                                // tries again.
+                                MonitorMgmtAgent agent = new MonitorMgmtAgent();
+                                agent.Initialize();
+                                instance = agent;
                             }
                             catch (Exception)
                             {
